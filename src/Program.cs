@@ -321,24 +321,23 @@ namespace Core
                         memory.Builder.Insert(0, "Ivoked `branch` with `" + better + "` .\n");
                     }
                     else false.ToString();
-
-                    // The log is trimmed only after two-word commands: when it reaches six lines
-                    // plus the trailing empty part, the last piece is dropped. New lines go to the
-                    // front, so the oldest falls off.
-                    split = memory.Builder.ToString().Split(new string[]{ "\n" }, System.StringSplitOptions.None);
-                    int count_1 = split.Length - 1;
-                    if(count_1 == 6)
-                    {
-                        int count = split.Length - 1;
-                        string[] memory_array = new string[count];
-                        Array.Copy(split, memory_array, count);
-                        // Clearing and rewriting the same StringBuilder keeps the instance that
-                        // GetBuilderWithIndent reads.
-                        memory.Builder.Length = 0;
-                        string memory_string = string.Join('\n'.ToString(), memory_array);
-                        memory.Builder.Append(memory_string);
-                    }
-                    else false.ToString();
+                }
+                else false.ToString();
+                // The log is trimmed after every line read: when it holds a seventh piece (six
+                // lines plus the trailing empty part, or a seventh line), the last piece is
+                // dropped. New lines go to the front, so the oldest falls off.
+                split = memory.Builder.ToString().Split(new string[]{ "\n" }, System.StringSplitOptions.None);
+                int count_1 = split.Length - 1;
+                if(count_1 == 6)
+                {
+                    int count = split.Length - 1;
+                    string[] memory_array = new string[count];
+                    Array.Copy(split, memory_array, count);
+                    // Clearing and rewriting the same StringBuilder keeps the instance that
+                    // GetBuilderWithIndent reads.
+                    memory.Builder.Length = 0;
+                    string memory_string = string.Join('\n'.ToString(), memory_array);
+                    memory.Builder.Append(memory_string);
                 }
                 else false.ToString();
             }

@@ -142,6 +142,23 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void LogKeepsTheSixNewestCommandsNewestFirst()
+        {
+            Program program = Run("unlock a", "unlock b", "unlock c", "unlock d", "unlock e", "unlock f",
+                "release", "unlock g", "unlock h", "unlock i", "reset", "unlock j");
+            Assert.Equal(string.Join("\n", new string[]
+            {
+                "Ivoked `unlock` with `j` .",
+                "Ivoked `reset` .",
+                "Ivoked `unlock` with `i` .",
+                "Ivoked `unlock` with `h` .",
+                "Ivoked `unlock` with `g` .",
+                "Ivoked `release` .",
+            }), program.Builder.ToString());
+            Assert.Contains("\n\tIvoked `unlock` with `j` .\n", Output);
+        }
+
+        [Fact]
         public void EscapeEndsTheProgram()
         {
             Program program = Run("unlock a", "escape", "unlock b");
