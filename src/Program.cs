@@ -66,13 +66,33 @@ namespace Core
 
         /// <summary>
         /// First enters (or creates) a child named "root" under the pointer, then the named child
-        /// under that. FlushTraverseRecurse turns such a "root" child's first child into a text
+        /// under that. FlushTraverseRecurse turns each child of such a "root" child into a text
         /// file.
         /// </summary>
         internal void Branch(string value)
         {
             Unlock("root");
+            Enter("root");
             Unlock(value);
+            Enter(value);
+        }
+
+        /// <summary>
+        /// Moves the pointer into the child of that name that Unlock found already there and left.
+        /// </summary>
+        internal void Enter(string name)
+        {
+            Expression expression = ObjectItemPointer as Expression;
+            foreach (object item_1 in expression.ArrayList)
+            {
+                Expression _expression_1 = item_1 as Expression;
+                if (_expression_1.ObjectItem.ToString() == name)
+                {
+                    ObjectItemLinger = ObjectItemPointer;
+                    ObjectItemPointer = _expression_1;
+                }
+                else false.ToString();
+            }
         }
 
         internal void Flush()
@@ -96,36 +116,38 @@ namespace Core
             foreach (object item_1 in arrayList)
             {
                 Expression _expression = item_1 as Expression;
-                // A "root" child marks a leaf group: its first child names a .txt file whose lines
-                // are that child's children. A "root" node with no children throws on
-                // ArrayList[0].
+                // A "root" child marks a leaf group: each of its children names a .txt file whose
+                // lines are that child's children.
                 if(_expression.ObjectItem.ToString() == "root")
                 {
-                    Expression _expression_0 = _expression.ArrayList[0] as Expression;
-                    string path = Path.Combine(directory, _expression_0.ObjectItem.ToString());
-                    // ChangeExtension replaces any existing extension, so a name "a.b" writes
-                    // "a.txt".
-                    string memory = Path.ChangeExtension(path, "txt");
-                    string builder = string.Empty;
-                    foreach (object item_2 in _expression_0.ArrayList)
+                    foreach (object item_0 in _expression.ArrayList)
                     {
-                        Expression __expression = item_2 as Expression;
-                        builder += __expression.ObjectItem.ToString() + "\n";
-                    }
-                    // An existing file is never overwritten, so a second flush leaves earlier
-                    // content in place.
-                    if (File.Exists(memory) == false)
-                    {
-                        using (FileStream file = File.Create(memory))
+                        Expression _expression_0 = item_0 as Expression;
+                        string path = Path.Combine(directory, _expression_0.ObjectItem.ToString());
+                        // ChangeExtension replaces any existing extension, so a name "a.b" writes
+                        // "a.txt".
+                        string memory = Path.ChangeExtension(path, "txt");
+                        string builder = string.Empty;
+                        foreach (object item_2 in _expression_0.ArrayList)
                         {
-                            byte[] all = System.Text.Encoding.Default.GetBytes(builder);
-                            file.Write(all, 0, all.Length);
-                            file.Flush();
-                            file.Close();
-                            file.Dispose();
+                            Expression __expression = item_2 as Expression;
+                            builder += __expression.ObjectItem.ToString() + "\n";
                         }
+                        // An existing file is never overwritten, so a second flush leaves earlier
+                        // content in place.
+                        if (File.Exists(memory) == false)
+                        {
+                            using (FileStream file = File.Create(memory))
+                            {
+                                byte[] all = System.Text.Encoding.Default.GetBytes(builder);
+                                file.Write(all, 0, all.Length);
+                                file.Flush();
+                                file.Close();
+                                file.Dispose();
+                            }
+                        }
+                        else false.ToString();
                     }
-                    else false.ToString();
                 }
                 else
                 {
@@ -173,9 +195,12 @@ namespace Core
             else false.ToString();
         }
 
+        /// <summary>
+        /// A move above the console's first row stops at row 0, where the cursor can still be set.
+        /// </summary>
         internal void Move(int value)
         {
-            Top += value;
+            Top = Math.Max(0, Top + value);
         }
 
         /// <summary>
@@ -253,9 +278,9 @@ namespace Core
                 });
                 Console.Out.WriteLine(prompt);
                 VoidProgramTwoSecond(0, memory.Top, memory.GetBuilderWithIndent(1));
-                // ReadLine returns null at end of input, and the Split below would then throw.
+                // ReadLine returns null at end of input, which ends the program as escape does.
                 string line = Console.In.ReadLine();
-                if(line == "escape")
+                if(line == "escape" || line == null)
                 {
                     break;
                 }

@@ -92,6 +92,10 @@ namespace Core.Tests
             Assert.Equal("> root\n>> docs\n>>> root\n>>>> notes\n>>>>> first\n", Tree(program));
             Assert.Equal("first", Name(program.ObjectItemPointer));
             Assert.Equal("notes", Name(program.ObjectItemLinger));
+
+            // A `root` group or name already there is entered, not added beside.
+            program = Run("branch notes", "unlock first", "release", "branch more", "release", "branch notes", "unlock second");
+            Assert.Equal("> root\n>> root\n>>> notes\n>>>> first\n>>>> second\n>>> more\n", Tree(program));
         }
 
         [Fact]
@@ -99,6 +103,10 @@ namespace Core.Tests
         {
             Program program = Run("move 3", "move -1");
             Assert.Equal(26, program.Top);
+
+            // Above the first row the prompt stops at row 0.
+            program = Run("move -30");
+            Assert.Equal(0, program.Top);
         }
 
         [Fact]
@@ -125,10 +133,14 @@ namespace Core.Tests
             Environment.SetEnvironmentVariable("HOME", home);
             try
             {
-                Run("unlock docs", "branch notes", "unlock first", "lock second", "release", "unlock src", "flush");
+                Run("unlock docs", "branch notes", "unlock first", "lock second", "release", "unlock src",
+                    "release", "branch todo", "unlock milk", "release", "branch list", "unlock eggs", "flush");
                 string path = Path.Combine(home, "Desktop", Assembly.GetEntryAssembly().GetName().Name);
                 Assert.Equal("first\nsecond\n", File.ReadAllText(Path.Combine(path, "docs", "notes.txt")));
                 Assert.True(Directory.Exists(Path.Combine(path, "src")));
+                // Every name in a `root` group is a file.
+                Assert.Equal("milk\n", File.ReadAllText(Path.Combine(path, "todo.txt")));
+                Assert.Equal("eggs\n", File.ReadAllText(Path.Combine(path, "list.txt")));
 
                 // An existing .txt is left as it is.
                 Run("unlock docs", "branch notes", "unlock third", "flush");
@@ -163,6 +175,15 @@ namespace Core.Tests
         {
             Program program = Run("unlock a", "escape", "unlock b");
             Assert.Equal("> root\n>> a\n", Tree(program));
+
+            // The end of input ends it too.
+            program = Type(new string[0], () =>
+            {
+                Console.SetIn(new StringReader("unlock b\n"));
+                Program.ArgumentArray = new string[0];
+                return Program.MakeProgramDefault(Expression.MakeExpressionDefault(true, null, null), 24);
+            });
+            Assert.Equal("> root\n>> b\n", Tree(program));
         }
 
         [Theory]
