@@ -17,11 +17,13 @@ namespace Core.Tests
         /// </summary>
         internal Program Run(params string[] lines)
         {
-            return Type(lines, () =>
-            {
-                Program.ArgumentArray = new string[0];
-                return Program.MakeProgramDefault(Expression.MakeExpressionDefault(true, null, null), 24);
-            });
+            return Type(lines, Start);
+        }
+
+        internal static Program Start()
+        {
+            Program.ArgumentArray = new string[0];
+            return Program.MakeProgramDefault(Expression.MakeExpressionDefault(true, null, null), 24);
         }
 
         internal Program Type(string[] lines, Func<Program> start)
@@ -180,8 +182,7 @@ namespace Core.Tests
             program = Type(new string[0], () =>
             {
                 Console.SetIn(new StringReader("unlock b\n"));
-                Program.ArgumentArray = new string[0];
-                return Program.MakeProgramDefault(Expression.MakeExpressionDefault(true, null, null), 24);
+                return Start();
             });
             Assert.Equal("> root\n>> b\n", Tree(program));
         }
