@@ -120,7 +120,7 @@ namespace Core
         internal static string TraverseExpressionDefaultDefault(Expression expression, object objectItem, ArrayList arrayList)
         {
             string result = null;
-            result = TravereExpressionDefaultDefaultDefault(1, string.Empty, expression, objectItem, arrayList);
+            result = TraverseExpressionDefaultDefaultDefault(1, string.Empty, expression, objectItem, arrayList);
             return result;
         }
 
@@ -129,7 +129,7 @@ namespace Core
         /// "&gt; root" and its children "&gt;&gt; name". Every child must be an Expression, or the
         /// cast yields null and the recursion throws.
         /// </summary>
-        internal static string TravereExpressionDefaultDefaultDefault(int layer, string builder, Expression expression, object objectItem, ArrayList arrayList)
+        internal static string TraverseExpressionDefaultDefaultDefault(int layer, string builder, Expression expression, object objectItem, ArrayList arrayList)
         {
             string result = null;
             string memory = string.Empty + new string('>', layer) + " " + objectItem.ToString() + "\n";
@@ -138,7 +138,7 @@ namespace Core
             {
                 int _layer = layer + 1;
                 Expression _expression = item_1 as Expression;
-                builder = TravereExpressionDefaultDefaultDefault(_layer, builder, _expression, _expression.ObjectItem, _expression.ArrayList);
+                builder = TraverseExpressionDefaultDefaultDefault(_layer, builder, _expression, _expression.ObjectItem, _expression.ArrayList);
             }
             result = builder;
             return result;
