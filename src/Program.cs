@@ -260,7 +260,7 @@ namespace Core
         internal static Program MakeProgramDefault(object objectItem, int top)
         {
             Program result = null;
-            VoidProgramOneFirst();
+            VoidProgramClear();
             Program memory;
             StringBuilder builder = new StringBuilder();
             memory = new Program(objectItem, builder, top);
@@ -277,7 +277,7 @@ namespace Core
                     string.Empty + (memory.ObjectItem is Expression ? Expression.IndentExpressionDefault(memory.ObjectItem as Expression, 1) : memory.ObjectItem),
                 });
                 Console.Out.WriteLine(prompt);
-                VoidProgramTwoSecond(0, memory.Top, memory.GetBuilderWithIndent(1));
+                VoidProgramPrompt(0, memory.Top, memory.GetBuilderWithIndent(1));
                 // ReadLine returns null at end of input, which ends the program as escape does.
                 string line = Console.In.ReadLine();
                 if(line == "escape" || line == null)
@@ -370,7 +370,7 @@ namespace Core
             return result;
         }
 
-        internal static void VoidProgramOneFirst()
+        internal static void VoidProgramClear()
         {
             Console.BackgroundColor = ConsoleColor.Magenta;
             Console.ForegroundColor = ConsoleColor.Yellow;
@@ -382,7 +382,7 @@ namespace Core
         /// row so typing follows "\tPrompt: ". A top beyond the console buffer makes setting
         /// CursorTop throw.
         /// </summary>
-        internal static void VoidProgramTwoSecond(int left, int top, string builder)
+        internal static void VoidProgramPrompt(int left, int top, string builder)
         {
             Console.CursorLeft = left;
             Console.CursorTop = top;
