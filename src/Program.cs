@@ -56,9 +56,9 @@ namespace Core
         {
         }
 
-        internal static void Main(params string[] array_ARGUMENT)
+        internal static void Main(params string[] arguments)
         {
-            ArgumentArray = array_ARGUMENT;
+            ArgumentArray = arguments;
             Expression expression = Expression.MakeExpressionDefault(true, null, null);
             // Row 24 is where the prompt block starts drawing, below the tree dump.
             Program program = MakeProgramDefault(expression, 24);
@@ -171,24 +171,24 @@ namespace Core
         {
             Expression expression = ObjectItemLinger as Expression;
 
-            bool bit = false;
+            bool exists = false;
             foreach (object item_1 in expression.ArrayList)
             {
                 Expression _expression_1 = item_1 as Expression;
                 if (_expression_1.ObjectItem.ToString() == name)
                 {
-                    bit = true;
+                    exists = true;
                 }
                 else false.ToString();
             }
 
             Expression _memory = Expression.Runtime_MakeExpressionDefault(name, null);
-            if(bit == false)
+            if(exists == false)
             {
                 ObjectItemPointer = _memory;
             }
             else false.ToString();
-            if(bit == false)
+            if(exists == false)
             {
                 expression.ArrayList.Add(_memory);
             }
@@ -232,25 +232,25 @@ namespace Core
         {
             Expression expression = ObjectItemPointer as Expression;
 
-            bool bit = false;
+            bool exists = false;
             foreach (object item_1 in expression.ArrayList)
             {
                 Expression _expression_1 = item_1 as Expression;
                 if (_expression_1.ObjectItem.ToString() == name)
                 {
-                    bit = true;
+                    exists = true;
                 }
                 else false.ToString();
             }
 
             Expression _memory = Expression.Runtime_MakeExpressionDefault(name, null);
-            if(bit == false)
+            if(exists == false)
             {
                 ObjectItemLinger = ObjectItemPointer;
                 ObjectItemPointer = _memory;
             }
             else false.ToString();
-            if(bit == false)
+            if(exists == false)
             {
                 expression.ArrayList.Add(_memory);
             }
@@ -290,22 +290,22 @@ namespace Core
                 string[] split = line.Split();
                 if(split.Length == 1)
                 {
-                    string apex = split[0];
-                    if (apex.ToLower() == "release")
+                    string command = split[0];
+                    if (command.ToLower() == "release")
                     {
                         memory.Release();
                         memory.Builder.Insert(0, "Ivoked `release` .\n");
                     }
                     else false.ToString();
 
-                    if (apex.ToLower() == "reset")
+                    if (command.ToLower() == "reset")
                     {
                         memory.Reset();
                         memory.Builder.Insert(0, "Ivoked `reset` .\n");
                     }
                     else false.ToString();
 
-                    if(apex.ToLower() == "flush")
+                    if(command.ToLower() == "flush")
                     {
                         memory.Flush();
                         memory.Builder.Insert(0, "Ivoked `flush` .\n");
@@ -315,35 +315,35 @@ namespace Core
                 else false.ToString();
                 if(split.Length == 2)
                 {
-                    string apex = split[0];
-                    string better = split[1];
+                    string command = split[0];
+                    string argument = split[1];
 
-                    if (apex.ToLower() == "lock")
+                    if (command.ToLower() == "lock")
                     {
-                        memory.Lock(better);
-                        memory.Builder.Insert(0, "Ivoked `lock` with `" + better + "` .\n");
+                        memory.Lock(argument);
+                        memory.Builder.Insert(0, "Ivoked `lock` with `" + argument + "` .\n");
                     }
                     else false.ToString();
 
-                    if (apex.ToLower() == "unlock")
+                    if (command.ToLower() == "unlock")
                     {
-                        memory.Unlock(better);
-                        memory.Builder.Insert(0, "Ivoked `unlock` with `" + better + "` .\n");
+                        memory.Unlock(argument);
+                        memory.Builder.Insert(0, "Ivoked `unlock` with `" + argument + "` .\n");
                     }
                     else false.ToString();
 
                     int offset;
-                    if(apex.ToLower() == "move" && int.TryParse(better, out offset))
+                    if(command.ToLower() == "move" && int.TryParse(argument, out offset))
                     {
                         memory.Move(offset);
-                        memory.Builder.Insert(0, "Ivoked `move` with `" + better + "` .\n");
+                        memory.Builder.Insert(0, "Ivoked `move` with `" + argument + "` .\n");
                     }
                     else false.ToString();
 
-                    if(apex.ToLower() == "branch")
+                    if(command.ToLower() == "branch")
                     {
-                        memory.Branch(better);
-                        memory.Builder.Insert(0, "Ivoked `branch` with `" + better + "` .\n");
+                        memory.Branch(argument);
+                        memory.Builder.Insert(0, "Ivoked `branch` with `" + argument + "` .\n");
                     }
                     else false.ToString();
                 }
