@@ -264,8 +264,7 @@ namespace Core
             Program memory;
             StringBuilder builder = new StringBuilder();
             memory = new Program(objectItem, builder, top);
-            bool synchronous = true;
-            while (synchronous)
+            while (true)
             {
                 Console.Clear();
                 string prompt = string.Join('\n'.ToString(), new string[]
@@ -352,10 +351,9 @@ namespace Core
                 // lines plus the trailing empty part, or a seventh line), the last piece is
                 // dropped. New lines go to the front, so the oldest falls off.
                 split = memory.Builder.ToString().Split(new string[]{ "\n" }, System.StringSplitOptions.None);
-                int count_1 = split.Length - 1;
-                if(count_1 == 6)
+                int count = split.Length - 1;
+                if(count == 6)
                 {
-                    int count = split.Length - 1;
                     string[] memory_array = new string[count];
                     Array.Copy(split, memory_array, count);
                     // Clearing and rewriting the same StringBuilder keeps the instance that
