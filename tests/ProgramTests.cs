@@ -17,7 +17,7 @@ namespace Core.Tests
         /// </summary>
         internal Program Run(params string[] lines)
         {
-            return Type(lines, Start);
+            return Type(string.Join("\n", lines) + "\nescape\n", Start);
         }
 
         internal static Program Start()
@@ -26,14 +26,17 @@ namespace Core.Tests
             return Program.MakeProgramDefault(Expression.MakeExpressionDefault(true, null, null), 24);
         }
 
-        internal Program Type(string[] lines, Func<Program> start)
+        /// <summary>
+        /// Gives the typed text as input to the command loop that start begins.
+        /// </summary>
+        internal Program Type(string typed, Func<Program> start)
         {
             TextReader input = Console.In;
             TextWriter output = Console.Out;
             StringWriter writer = new StringWriter();
             try
             {
-                Console.SetIn(new StringReader(string.Join("\n", lines) + "\nescape\n"));
+                Console.SetIn(new StringReader(typed));
                 Console.SetOut(writer);
                 return start();
             }
@@ -58,7 +61,7 @@ namespace Core.Tests
         [Fact]
         public void StartDrawsTheTreeAndPromptAndRedrawsAfterEachLine()
         {
-            Type(new string[] { "unlock a" }, () =>
+            Type("unlock a\nescape\n", () =>
             {
                 Program.Main();
                 return null;
@@ -179,11 +182,7 @@ namespace Core.Tests
             Assert.Equal("> root\n>> a\n", Tree(program));
 
             // The end of input ends it too.
-            program = Type(new string[0], () =>
-            {
-                Console.SetIn(new StringReader("unlock b\n"));
-                return Start();
-            });
+            program = Type("unlock b\n", Start);
             Assert.Equal("> root\n>> b\n", Tree(program));
         }
 
